@@ -24,13 +24,13 @@ namespace Zenrobex.BusinessLogic
         /// </exception>
         public static List<ZenrobexElement> SelectZenrobexElements(string prompt, ref SelectorRetVal retVal, bool bSingleOnly)
         {
-            SelectObjectsRetVal objSelectRetVal = SelectObjectsRetVal.RetVal_Ok;
+            SelectObjectsRetVal objSelectRetVal = SelectObjectsRetVal.OK;
             List<ZenrobexElement> retList = new List<ZenrobexElement>();
             AcadHandlesList handles = ACADUtils.SelectObjects("Zenrobex Elements " + prompt, ref objSelectRetVal, bSingleOnly);
             // Assumes SelectorRetVal and SelectObjectsRetVal have matching numeric values; the
             // cast copies the value and does not convert by name.
             retVal = (SelectorRetVal)objSelectRetVal;
-            if (retVal == SelectorRetVal.RetVal_Ok)
+            if (retVal == SelectorRetVal.OK)
             {
                 foreach (String handle in handles.GetHandlesList())
                 {

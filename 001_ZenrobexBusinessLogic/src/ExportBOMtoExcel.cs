@@ -3,10 +3,8 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using Microsoft.Office.Interop.Excel;
-using ManagedBlocks;
 using Welvidor.ACADUtils;
 using Zenrobex.BusinessLogic.Models;
-using Welvidor.BIMComponentData;
 using Welvidor.Utils;
 
 namespace Zenrobex.BusinessLogic
@@ -425,8 +423,8 @@ namespace Zenrobex.BusinessLogic
         /// </summary>
         private void ExportConnectElements()
         {
-            // Sorted by connect dimensions, but the group breaks below compare Width, Depth,
-            // Electricity and RoofInstallation.
+            // Sorted by connect dimensions, and the group breaks below compare the same keys, so
+            // each row holds one connect size.
             List<VerticalElement> connect = GetAllOfVerticalsSortByConnect(item => item.GetType() == typeof(VerticalElement) && (item as VerticalElement).IsConnectElement);
             int conElemCnt = 0;
             int realElementsCnt = 0;
@@ -436,7 +434,7 @@ namespace Zenrobex.BusinessLogic
                 realElementsCnt++;
 
                 if (i == connect.Count - 1 || (i < connect.Count - 1 &&
-                    (connect[i].Width != connect[i + 1].Width || connect[i].Depth != connect[i + 1].Depth || connect[i].Electricity != connect[i + 1].Electricity || connect[i].RoofInstallation != connect[i + 1].RoofInstallation)))
+                    (connect[i].ConnectElementWidth != connect[i + 1].ConnectElementWidth || connect[i].ConnectElementDepth != connect[i + 1].ConnectElementDepth || connect[i].RoofInstallation != connect[i + 1].RoofInstallation)))
                 {
                     mRow++;
                     mCol = 1;
@@ -468,7 +466,7 @@ namespace Zenrobex.BusinessLogic
         {
             // Called once for inner corners and once for outer corners; each call writes its own
             // block of rows.
-            List<CornerElement> corners = GetAllOf<CornerElement>(item => item.GetType() == typeof(CornerElement) && (item as CornerElement).ProductType == (IsCornerIn ? ZenrobexProductType.CornerIn : ZenrobexProductType.CornerOut));
+            List<CornerElement> corners = GetAllOf<CornerElement>(item => item.GetType() == typeof(CornerElement) && (item as CornerElement).ProductType == (IsCornerIn ? ProductTypes.CornerInElement : ProductTypes.CornerOutElement));
             int cornerElemCnt = 0;
             int realElementsCnt = 0;
             for (int i = 0; i < corners.Count; i++)

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using AcadAddInTest;
 using Welvidor.ACADUtils;
-using ManagedBlocks;
 using Welvidor.LoggerLibrary;
 using System.Windows.Media.Media3D;
 

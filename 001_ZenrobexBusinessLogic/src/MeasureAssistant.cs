@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using AcadAddInTest;
 using Welvidor.ACADUtils;
-using ManagedBlocks;
 using Welvidor.LoggerLibrary;
 
 namespace Zenrobex.BusinessLogic

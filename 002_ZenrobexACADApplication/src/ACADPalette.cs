@@ -12,6 +12,10 @@ using System.Drawing;
 
 namespace Zenrobex.ACADApplication
 {
+    using GeneralSettings = Zenrobex.UI.GeneralSettings;
+    using HorizontalElement = Zenrobex.UI.HorizontalElement;
+    using VerticalElement = Zenrobex.UI.VerticalElement;
+
     /// <summary>
     /// Owns the single shared palette set and its five tabs; all state is static, so every command
     /// works on the same tab instances.
@@ -150,22 +154,22 @@ namespace Zenrobex.ACADApplication
             // here is ignored.
             switch (element.ProductType)
             {
-                case ProductTypes.CornerIn:
+                case ProductTypes.CornerInElement:
                     // The tab is shown before the element is set, because activating the palette
                     // refreshes and cancels creation on all tabs.
                     ACADPalette.ShowPalette(PaletteTabIndex.CornerIn);
                     cornerInElementTab.SetElement(element);
                     break;
-                case ProductTypes.CornerOut:
+                case ProductTypes.CornerOutElement:
                     ACADPalette.ShowPalette(PaletteTabIndex.CornerOut);
                     cornerOutElementTab.SetElement(element);
                     break;
-                case ProductTypes.Horizontal:
+                case ProductTypes.HorizontalElement:
                     ACADPalette.ShowPalette(PaletteTabIndex.Horizontal);
                     horizontalElementTab.SetElement(element);
                     break;
-                case ProductTypes.VerticalBlind:
-                case ProductTypes.VerticalTwoSides:
+                case ProductTypes.VerticalElement:
+                case ProductTypes.ConnectElement:
                     ACADPalette.ShowPalette(PaletteTabIndex.Vertical);
                     verticalElementTab.SetElement(element);
                     break;

@@ -336,7 +336,7 @@ namespace Welvidor.ACADUtils
         /// </summary>
         /// <param name="_VersionNumber">Minimum version; not checked if not greater than zero</param>
         /// <returns>True if is loaded and project open, false otherwise.</returns>
-        public bool IsMagiCADLoaded(int _VersionNumber)
+        public bool IsMagiCADLoaded(int _VersionNumber = 0)
         {
             // The version check runs only when a positive minimum is given, e.g. 0 skips it.
             if (!mc.IsLoaded()) return false;

@@ -13,7 +13,7 @@ namespace Zenrobex.BusinessLogic.Models
     /// <summary>
     /// Length is tied to depth: with the default depth 210 it starts at 260.
     /// </summary>
-    public CornerElement(bool IsCornerIn) : base(IsCornerIn == true ? ProductTypes.CornerIn : ProductTypes.CornerOut)
+    public CornerElement(bool IsCornerIn) : base(IsCornerIn == true ? ProductTypes.CornerInElement : ProductTypes.CornerOutElement)
     {
       mLength = (mDepth + 50);
     }
@@ -57,12 +57,12 @@ namespace Zenrobex.BusinessLogic.Models
 
       MagiCADObject createObject = new MagiCADObject(
           GeneralSettings.GetInstance().SystemID,
-          "MEC" + (this.mProductType == ProductTypes.CornerIn ? "I" : "O"),
+          "MEC" + (this.mProductType == ProductTypes.CornerInElement ? "I" : "O"),
           ApplicationSelializer.Serialize(this),
           new Point3D(0, 0, GeneralSettings.GetInstance().RoomHeight + roomPosition.Z),
           ACADUtils.TransformByUCS(new Vector3D(1, 0, 0)),
           new Vector3D(0, 0, 1),
-          AppConstants.GetQmodelFilePath(this.mProductType == ProductTypes.CornerIn ? "zenrobex_corner_in_elem_001.qmd" : "zenrobex_corner_out_elem_001.qmd"),
+          AppConstants.GetQmodelFilePath(this.mProductType == ProductTypes.CornerInElement ? "zenrobex_corner_in_elem_001.qmd" : "zenrobex_corner_out_elem_001.qmd"),
           GenerateQModelParams());
 
       // The part exists in the drawing from here on, so every failure path below has to erase it.

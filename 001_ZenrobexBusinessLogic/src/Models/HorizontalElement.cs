@@ -410,16 +410,16 @@ namespace Zenrobex.BusinessLogic.Models
 
                     bool result = true;
 
-                    // Pairs are matched by product type in both orders. DefaultType pairs go to
-                    // the methods named CorIN, and any combination not listed falls through to
+                    // Pairs are matched by product type in both orders. CornerInElement pairs go
+                    // to the methods named CorIN, and any combination not listed falls through to
                     // CalculateParamsCorINCorIN.
-                    if (ProductTypes.DefaultType == firstElementInfo.elem.ProductType &&
+                    if (ProductTypes.CornerInElement == firstElementInfo.elem.ProductType &&
                         ProductTypes.CornerOutElement == secondElementInfo.elem.ProductType)
                     {
                         result = CalculateParamsCorINCorOUT(ref horParams,
                             firstElementInfo, secondElementInfo);
                     }
-                    else if (ProductTypes.DefaultType == secondElementInfo.elem.ProductType &&
+                    else if (ProductTypes.CornerInElement == secondElementInfo.elem.ProductType &&
                         ProductTypes.CornerOutElement == firstElementInfo.elem.ProductType)
                     {
                         result = CalculateParamsCorOUTCorIN(ref horParams,
@@ -431,14 +431,14 @@ namespace Zenrobex.BusinessLogic.Models
                         result = CalculateParamsCorOUTCorOUT(ref horParams,
                             firstElementInfo, secondElementInfo);
                     }
-                    else if (ProductTypes.DefaultType == firstElementInfo.elem.ProductType &&
+                    else if (ProductTypes.CornerInElement == firstElementInfo.elem.ProductType &&
                         ProductTypes.VerticalElement == secondElementInfo.elem.ProductType)
                     {
                         result = CalculateParamsCorINCon(ref horParams,
                             firstElementInfo, secondElementInfo);
                     }
                     else if (ProductTypes.VerticalElement == firstElementInfo.elem.ProductType &&
-                        ProductTypes.DefaultType == secondElementInfo.elem.ProductType)
+                        ProductTypes.CornerInElement == secondElementInfo.elem.ProductType)
                     {
                         result = CalculateParamsConCorIN(ref horParams,
                             firstElementInfo, secondElementInfo);

@@ -212,7 +212,7 @@ namespace Zenrobex.BusinessLogic.Models
 
             // A cancelled or failed placement removes every part created here, so no partial stack
             // is left in the drawing.
-            if (result != JigglerUtils.JigglingResult.Ok)
+            if (result != JigglerUtils.JigglingResult.JIGGLING_RESULT_SUCCESS)
             {
                 gcUtils.ErasePart(handlesList);
                 return false;

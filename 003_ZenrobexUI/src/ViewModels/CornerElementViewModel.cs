@@ -3,6 +3,8 @@ using Zenrobex.BusinessLogic.Models;
 
 namespace Zenrobex.UI.ViewModels
 {
+    using GeneralSettings = Zenrobex.BusinessLogic.Models.GeneralSettings;
+
     /// <summary>
     /// Viewmodel for inside corner element
     /// </summary>

@@ -4,6 +4,9 @@ using System;
 
 namespace Zenrobex.UI.ViewModels
 {
+    using GeneralSettings = Zenrobex.BusinessLogic.Models.GeneralSettings;
+    using HorizontalElement = Zenrobex.BusinessLogic.Models.HorizontalElement;
+
     public class HorizontalElementViewModel : ViewmodelBase
     {
         #region constructors

@@ -70,7 +70,7 @@ namespace Zenrobex.UI.ViewModels
 
             try
             {
-                AppConstants.GetMinMaxByRuleName(ref min, ref max, mRuleName);
+                AppConstants.GetMinMaxByRuleName(out min, out max, mRuleName);
                 if (!Double.IsNaN(mMin))
                 {
                     min = mMin;

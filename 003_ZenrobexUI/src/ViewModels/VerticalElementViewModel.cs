@@ -4,6 +4,7 @@ using Zenrobex.BusinessLogic.Models;
 
 namespace Zenrobex.UI.ViewModels
 {
+    using GeneralSettings = Zenrobex.BusinessLogic.Models.GeneralSettings;
     using VerticalElement = Zenrobex.BusinessLogic.Models.VerticalElement;
 
     /// <summary>
