@@ -190,7 +190,7 @@ namespace Zenrobex.UI.ViewModels
             set
             {
                 GeneralSettings.GetInstance().RoofInstallation = value;
-                OnPropertyChanged("RoofInstalation");
+                OnPropertyChanged("RoofInstallation");
             }
         }
 
