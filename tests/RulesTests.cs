@@ -28,6 +28,7 @@ namespace Zenrobex.Tests
             Assert.IsType<VerticalElement>(vertical);
             Assert.True(((VerticalElement)vertical).IsOnFloor);
             Assert.Equal(2450, vertical.Length);
+            Assert.IsType<VerticalElement>(ApplicationSelializer.DeSerialize(ApplicationSelializer.Serialize((VerticalElement)vertical)));
             Assert.Throws<Exception>(() => ApplicationSelializer.DeSerialize("{\"ObjectType\":\"Radiator\"},{}"));
         }
 
