@@ -33,7 +33,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Database Database { get; }
         public Handle Handle { get; }
-        public bool IsNull { get { return Database == null; } }
     }
 
     public struct TypedValue
@@ -78,7 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// </summary>
         public ResultBuffer XData
         {
-            get { return mXData.Count == 0 ? null : new ResultBuffer(mXData.Values.SelectMany(v => v).ToArray()); }
             set
             {
                 var xdata = new Dictionary<string, TypedValue[]>(mXData, StringComparer.OrdinalIgnoreCase);
