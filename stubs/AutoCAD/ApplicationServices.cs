@@ -78,13 +78,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 #pragma warning restore 67
     }
 
+    /// <summary>Nothing else runs in the stand-in's one document, so a lock guards nothing.</summary>
     public class DocumentLock : IDisposable
     {
-        readonly Document mDocument;
-
-        internal DocumentLock(Document document) { mDocument = document; mDocument.LockCount++; }
-
-        public void Dispose() { mDocument.LockCount--; }
+        public void Dispose() { }
     }
 
     public class Document
@@ -100,9 +97,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Database Database { get; }
         public Editor Editor { get; }
         public TransactionManager TransactionManager { get { return Database.TransactionManager; } }
-        internal int LockCount { get; set; }
 
-        public DocumentLock LockDocument() { return new DocumentLock(this); }
+        public DocumentLock LockDocument() { return new DocumentLock(); }
 
         /// <summary>
         /// Queues each line of the text as a command for the command line to run once the current

@@ -14,11 +14,10 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public enum PromptStatus { None, OK, Keyword, Cancel, Error }
 
+    /// <summary>The stand-in's prompts offer no keywords, so adding one changes nothing.</summary>
     public class KeywordCollection
     {
-        readonly List<string> mGlobalNames = new List<string>();
-
-        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) { mGlobalNames.Add(globalName); }
+        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) { }
     }
 
     public class PromptOptions
