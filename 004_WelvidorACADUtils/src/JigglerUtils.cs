@@ -8,7 +8,7 @@ namespace Welvidor.ACADUtils
 {
 	/// <summary>
 	/// Places newly created parts: the user picks the point the base point goes to, and every part
-	/// is moved by that same displacement.
+	/// is moved by the X and Y of that displacement, in plan only: each part keeps its height.
 	/// </summary>
 	public class JigglerUtils
 	{
@@ -37,7 +37,7 @@ namespace Welvidor.ACADUtils
 
 			// The picked point is in the UCS, the parts in the WCS.
 			Point3d picked = ppr.Value.TransformBy( doc.Editor.CurrentUserCoordinateSystem );
-			Matrix3d displacement = Matrix3d.Displacement( picked - acadBasePoint );
+			Matrix3d displacement = Matrix3d.Displacement( new Vector3d( picked.X - acadBasePoint.X, picked.Y - acadBasePoint.Y, 0 ) );
 
 			using( doc.LockDocument() )
 			using( Transaction trans = doc.TransactionManager.StartTransaction() )
