@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using log4net;
 using Xunit;
 using Zenrobex.ACADApplication;
@@ -73,6 +75,28 @@ namespace Zenrobex.Tests
         public void BillOfMaterialsWithNothingSelectedMakesNoWorkbook()
         {
             Assert.Null(Drawing.ExportBillOfMaterials(""));
+        }
+
+        [Fact]
+        public void BillOfMaterialsThatFailsKeepsTheUsersCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            File.Delete("Book1.txt");
+            Directory.CreateDirectory("Book1.txt");
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+                Console.SetIn(new StringReader(Drawing.AddEntity(Drawing.Corner(true, false)) + "\n"));
+
+                new ExportBOMtoExcel().Export();
+
+                Assert.Equal("fi-FI", Thread.CurrentThread.CurrentCulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Directory.Delete("Book1.txt");
+            }
         }
 
         [Fact]

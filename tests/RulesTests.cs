@@ -74,6 +74,22 @@ namespace Zenrobex.Tests
         }
 
         [Fact]
+        public void UnreadableSettingsFileReportsItsCause()
+        {
+            string settingsFile = AppConstants.GetApplicationLocalDataFilePath("Settings.data");
+            File.WriteAllText(settingsFile, "{\"mWidth\":");
+            try
+            {
+                var error = Assert.Throws<Welvidor.Utils.ApplicationException>(() => GeneralSettings.GetInstance());
+                Assert.StartsWith("Reading settings failed.", error.Message);
+            }
+            finally
+            {
+                File.Delete(settingsFile);
+            }
+        }
+
+        [Fact]
         public void RangeRulesAreUnsetWithoutANameAndUnknownNamesThrow()
         {
             double min, max;

@@ -524,6 +524,7 @@ namespace Zenrobex.BusinessLogic
         /// </summary>
         public void Export()
         {
+            System.Globalization.CultureInfo cultureBackup = System.Threading.Thread.CurrentThread.CurrentCulture;
             try
             {
                 SelectObjectsForBOM();
@@ -532,7 +533,6 @@ namespace Zenrobex.BusinessLogic
                 {
                     return;
                 }
-                System.Globalization.CultureInfo cultureBackup = System.Threading.Thread.CurrentThread.CurrentCulture;
                 // en-US culture makes numbers written with ToString and String.Format use '.' as
                 // the decimal separator while the sheet is filled.
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
@@ -550,7 +550,8 @@ namespace Zenrobex.BusinessLogic
             catch (Exception ex)
             {
                 // The exception object is created for its constructor's side effects and is not
-                // thrown; Export then returns normally.
+                // thrown; Export then returns normally, in the culture it started with.
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultureBackup;
                 new Welvidor.Utils.ApplicationException(ex.Message);
                 return;
             }

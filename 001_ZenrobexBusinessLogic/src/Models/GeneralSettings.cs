@@ -77,8 +77,6 @@ namespace Zenrobex.BusinessLogic.Models
 						try
 						{
 							INSTANCE = ReadSettings();
-							// Gives a null reference error here if ReadSettings returned null
-							// after a failed parse.
 							INSTANCE.UpdateMagicadProjectSettings();
 						}
 						catch(Exception ex)
@@ -217,6 +215,7 @@ namespace Zenrobex.BusinessLogic.Models
 				if (!isSelectedSystem)
 				{
 					mSystemID = mMagiCADSystems[0].ID;
+					mSystemUserCodeAndName = mMagiCADSystems[0].Title;
 				}
 			}
 		}
@@ -244,7 +243,7 @@ namespace Zenrobex.BusinessLogic.Models
 
 		/// <summary>
 		/// Returns defaults when the file is missing or empty; a file that cannot be read or parsed
-		/// gives null.
+		/// throws with the cause.
 		/// </summary>
 		static GeneralSettings ReadSettings()
 		{
@@ -261,8 +260,9 @@ namespace Zenrobex.BusinessLogic.Models
 				else
 					settings = JSonSerializer.Deserialize<GeneralSettings>(json);
 			}
-			catch
-			{ // ignored
+			catch (Exception ex)
+			{
+				throw new ApplicationException("Reading settings failed. " + ex.Message);
 			}
 			return settings;
 		}

@@ -539,10 +539,10 @@ namespace Zenrobex.BusinessLogic.Models
 
                 parameters.pointEnd = ACADUtils.MovePointByVector(
                     eFirstInfo.position,
-                    -1.0 * eSecondInfo.elem.Length * parameters.dir);
+                    -1.0 * eFirstInfo.elem.Length * parameters.dir);
 
                 parameters.pointStart = MovePointByLength(eSecondInfo.position,
-                    parameters.dir, eFirstInfo.elem.Length);
+                    parameters.dir, eSecondInfo.elem.Length);
 
                 return true;
             }
