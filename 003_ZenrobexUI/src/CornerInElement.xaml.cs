@@ -22,13 +22,20 @@ namespace Zenrobex.UI
 
         /// <summary>
         /// Controls are disabled while the element is created so the user cannot change inputs
-        /// mid-creation; if creation throws, they stay disabled and the click handler's catch runs.
+        /// mid-creation; they are enabled again even if creation throws, and the click handler's
+        /// catch runs.
         /// </summary>
         public void CreateElement()
         {
             EnableButtons(false);
-            cornerElementViewModel.CreateElement();
-            EnableButtons(true);
+            try
+            {
+                cornerElementViewModel.CreateElement();
+            }
+            finally
+            {
+                EnableButtons(true);
+            }
         }
 
         public void Refresh()

@@ -21,14 +21,20 @@ namespace Zenrobex.UI
         }
 
         /// <summary>
-        /// Controls are disabled during creation; an exception leaves them disabled and is handled
-        /// by the click handler.
+        /// Controls are disabled during creation; they are enabled again if it throws, and the
+        /// exception is handled by the click handler.
         /// </summary>
         public void CreateElement()
         {
             EnableButtons(false);
-            cornerOutElementViewModel.CreateElement();
-            EnableButtons(true);
+            try
+            {
+                cornerOutElementViewModel.CreateElement();
+            }
+            finally
+            {
+                EnableButtons(true);
+            }
         }
 
         public void Refresh()

@@ -24,10 +24,16 @@ namespace Zenrobex.UI
         public void CreateElement()
         {
             EnableButtons(false);
-            // The free option makes the view model use the entered width and depth; otherwise the
-            // combine mode applies.
-            horizElemViewModel.CreateElement(this.InsertOptFreeRadio.IsChecked.Value);
-            EnableButtons(true);
+            try
+            {
+                // The free option makes the view model use the entered width and depth; otherwise
+                // the combine mode applies.
+                horizElemViewModel.CreateElement(this.InsertOptFreeRadio.IsChecked.Value);
+            }
+            finally
+            {
+                EnableButtons(true);
+            }
         }
 
         public void Refresh()
@@ -99,9 +105,9 @@ namespace Zenrobex.UI
             this.InsertOptCombineRadio.IsEnabled = enabled;
             this.InsertOptFreeRadio.IsEnabled = enabled;
 
-            // This enables width and depth regardless of the insert option; calling it with true
-            // while in combine mode turns them back on.
-            this.EnableWidthDepthControls(enabled);
+            // Width and depth come back only with the free insert option; combine mode keeps them
+            // off.
+            this.EnableWidthDepthControls(enabled && this.InsertOptFreeRadio.IsChecked == true);
         }
 
        private void EnableWidthDepthControls(bool enabled)

@@ -47,10 +47,16 @@ namespace Zenrobex.UI {
             // The inputs stay disabled while the view model inserts, so values cannot change in
             // the middle of a placement.
             EnableButtons(false);
-            verticalElemViewModel.CreateElement();
-            // Re-enabling reads Electricity and ConnectElement, so dependent controls come back
-            // only when their checkbox is set.
-            EnableButtons(true);
+            try
+            {
+                verticalElemViewModel.CreateElement();
+            }
+            finally
+            {
+                // Re-enabling reads Electricity and ConnectElement, so dependent controls come
+                // back only when their checkbox is set.
+                EnableButtons(true);
+            }
         }
 
         public void Refresh()
