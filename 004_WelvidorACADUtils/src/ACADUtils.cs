@@ -194,6 +194,7 @@ namespace Welvidor.ACADUtils
 			catch( System.Exception exception )
 			{
 				new Welvidor.Utils.ApplicationException( exception.Message );
+				bOk = false;
 			}
 
 			// Remove the monitor listener
@@ -403,14 +404,12 @@ namespace Welvidor.ACADUtils
 			{
 				Document doc = Application.DocumentManager.MdiActiveDocument;
 
-				// Start the transaction
+				// Lock the document so no-one can interfere with us, and start the transaction
+				using( doc.LockDocument() )
 				using( Transaction trans = doc.TransactionManager.StartTransaction() )
 				{
 					try
 					{
-						// Lock the document so no-one can interfere with us.
-						doc.LockDocument();
-
 						// Open the Block table record Model space
 						BlockTable myBlock = trans.GetObject( doc.Database.BlockTableId, OpenMode.ForRead ) as BlockTable;
 						BlockTableRecord myModelspace = trans.GetObject( myBlock[ BlockTableRecord.ModelSpace ], OpenMode.ForWrite ) as BlockTableRecord;
@@ -454,14 +453,12 @@ namespace Welvidor.ACADUtils
 
 				Document doc = Application.DocumentManager.MdiActiveDocument;
 
-				// Start the transaction
+				// Lock the document so no-one can interfere with us, and start the transaction
+				using( doc.LockDocument() )
 				using( Transaction trans = doc.TransactionManager.StartTransaction() )
 				{
 					try
 					{
-						// Lock the document so no-one can interfere with us.
-						doc.LockDocument();
-
 						// Load a entity for write (erase)
 						Entity entity = (Entity)trans.GetObject( id, OpenMode.ForWrite );
 

@@ -170,10 +170,12 @@ namespace Welvidor.ACADUtils
         }
         public int BinVariableSetData(int ivar, string filename)
         {
-            FileStream fs = System.IO.File.OpenRead(filename);
-            int ret = BinVariableSetData(ivar, fs);
-            fs.Close();
-            return ret;
+            using (FileStream fs = System.IO.File.OpenRead(filename))
+            {
+                int ret = BinVariableSetData(ivar, fs);
+                fs.Close();
+                return ret;
+            }
         }
 
         /// <summary>
@@ -301,13 +303,17 @@ namespace Welvidor.ACADUtils
             // Variable 1 is used for the geometry because 0 is kept for database file paths; the
             // data must be loaded before the binvar attribute points at it.
             int fileVarNo = 1; // varNo 0 is reserved for database file paths
-            // The return codes of loading, attaching and freeing are all ignored, so a failed
-            // geometry upload is silent to the caller.
-            BinVariableSetData(fileVarNo, QModelStream);
-            SetPartAttribute<int>(PartHandle, "/Part/Geometry/Source[0]/QModel/binvar", fileVarNo);
+            // A failed load or attach throws once the variable is freed; the result of freeing is
+            // ignored.
+            int result = BinVariableSetData(fileVarNo, QModelStream);
+            if (result == 0)
+                result = SetPartAttribute<int>(PartHandle, "/Part/Geometry/Source[0]/QModel/binvar", fileVarNo);
+            string lastCall = mc.GetLastCallString();
             // The variable is freed right after the attribute is set, so the part is expected to
             // take the geometry at that moment; the optional parameters are applied afterwards.
             BinVariableFree(fileVarNo);
+            if (result != 0)
+                throw new ArgumentException("Can't set QModelStream geometry to part " + PartHandle + " " + lastCall);
             if (!string.IsNullOrEmpty(QModelParams))
             {
                 SetPartAttribute<string>(PartHandle, "/Part/Geometry/Source[0]/QModel/Params", QModelParams);
@@ -315,9 +321,11 @@ namespace Welvidor.ACADUtils
         }
         public void SetGeometryForCustomObject(string PartHandle, string FileName, string QModelParams)
         {
-            FileStream fs = System.IO.File.OpenRead(FileName);
-            SetGeometryForCustomObject(PartHandle, fs, QModelParams);
-            fs.Close();
+            using (FileStream fs = System.IO.File.OpenRead(FileName))
+            {
+                SetGeometryForCustomObject(PartHandle, fs, QModelParams);
+                fs.Close();
+            }
         }
         public void ErasePart(AcadHandlesList partHandles)
         {
@@ -391,7 +399,10 @@ namespace Welvidor.ACADUtils
                 ret = BinVariableSetData(symbol_var_no, symbol_gm_model_stream);
                 if (ret != 0)
                 {
-                    throw new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + mc.GetLastCallString());
+                    // The QBase data already loaded into its variable is freed first.
+                    string lastCall = mc.GetLastCallString();
+                    if (qbase_stream != null) BinVariableFree(var_no);
+                    throw new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + lastCall);
                 }
             }
             StringBuilder b = new StringBuilder();
