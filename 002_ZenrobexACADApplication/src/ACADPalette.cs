@@ -156,22 +156,23 @@ namespace Zenrobex.ACADApplication
             {
                 case ProductTypes.CornerInElement:
                     // The tab is shown before the element is set, because activating the palette
-                    // refreshes and cancels creation on all tabs.
-                    ACADPalette.ShowPalette(PaletteTabIndex.CornerIn);
-                    cornerInElementTab.SetElement(element);
+                    // refreshes and cancels creation on all tabs; a palette that cannot be built
+                    // has no tab to set.
+                    if (ACADPalette.ShowPalette(PaletteTabIndex.CornerIn))
+                        cornerInElementTab.SetElement(element);
                     break;
                 case ProductTypes.CornerOutElement:
-                    ACADPalette.ShowPalette(PaletteTabIndex.CornerOut);
-                    cornerOutElementTab.SetElement(element);
+                    if (ACADPalette.ShowPalette(PaletteTabIndex.CornerOut))
+                        cornerOutElementTab.SetElement(element);
                     break;
                 case ProductTypes.HorizontalElement:
-                    ACADPalette.ShowPalette(PaletteTabIndex.Horizontal);
-                    horizontalElementTab.SetElement(element);
+                    if (ACADPalette.ShowPalette(PaletteTabIndex.Horizontal))
+                        horizontalElementTab.SetElement(element);
                     break;
                 case ProductTypes.VerticalElement:
                 case ProductTypes.ConnectElement:
-                    ACADPalette.ShowPalette(PaletteTabIndex.Vertical);
-                    verticalElementTab.SetElement(element);
+                    if (ACADPalette.ShowPalette(PaletteTabIndex.Vertical))
+                        verticalElementTab.SetElement(element);
                     break;
             }
         }
