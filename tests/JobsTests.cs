@@ -61,7 +61,7 @@ namespace Zenrobex.Tests
         }
 
         [Fact]
-        public void BillOfMaterialsGivesEachConnectSizeItsOwnRow()
+        public void BillOfMaterialsGivesEachConnectTypeItsOwnRow()
         {
             string selection = Drawing.AddEntity(Drawing.Connect(350, 210)) + " " + Drawing.AddEntity(Drawing.Connect(400, 250));
 
@@ -69,6 +69,12 @@ namespace Zenrobex.Tests
 
             Assert.Equal("Connect (210x350)\t1225\t1\t1225\t\t\t1\t\t", rows[1]);
             Assert.Equal("Connect (250x400)\t1225\t1\t1225\t\t\t1\t\t", rows[2]);
+
+            string electric = Drawing.Connect(350, 210).Replace("\"mElectricity\":false", "\"mElectricity\":true");
+            rows = Drawing.ExportBillOfMaterials(string.Join(" ", Drawing.AddEntity(electric), Drawing.AddEntity(Drawing.Connect(350, 210)), Drawing.AddEntity(electric)));
+
+            Assert.Equal("Connect (210x350)\t1225\t1\t1225\t\t\t1\t\t", rows[1]);
+            Assert.Equal("Connect (210x350)\t1225\t2\t2450\tEI30/0\t\t2\t\t", rows[2]);
         }
 
         [Fact]

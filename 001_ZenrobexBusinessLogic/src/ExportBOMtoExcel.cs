@@ -108,7 +108,7 @@ namespace Zenrobex.BusinessLogic
 
         /// <summary>
         /// Same as GetAllOf, but orders connect verticals by ConnectElementWidth,
-        /// ConnectElementDepth, then RoofInstallation.
+        /// ConnectElementDepth, Electricity, then RoofInstallation.
         /// </summary>
         private List<VerticalElement> GetAllOfVerticalsSortByConnect(Predicate<Zenrobex.BusinessLogic.Models.ZenrobexElement> findPred)
         {
@@ -134,6 +134,10 @@ namespace Zenrobex.BusinessLogic
                  if (compareVal == 0)
                  {
                      compareVal = first.ConnectElementDepth.CompareTo(second.ConnectElementDepth);
+                 }
+                 if (compareVal == 0)
+                 {
+                     compareVal = first.Electricity.CompareTo(second.Electricity);
                  }
                  if (compareVal == 0)
                  {
@@ -423,8 +427,8 @@ namespace Zenrobex.BusinessLogic
         /// </summary>
         private void ExportConnectElements()
         {
-            // Sorted by connect dimensions, and the group breaks below compare the same keys, so
-            // each row holds one connect size.
+            // Sorted by connect dimensions and electricity, and the group breaks below compare the
+            // same keys, so each row holds one connect type.
             List<VerticalElement> connect = GetAllOfVerticalsSortByConnect(item => item.GetType() == typeof(VerticalElement) && (item as VerticalElement).IsConnectElement);
             int conElemCnt = 0;
             int realElementsCnt = 0;
@@ -434,7 +438,7 @@ namespace Zenrobex.BusinessLogic
                 realElementsCnt++;
 
                 if (i == connect.Count - 1 || (i < connect.Count - 1 &&
-                    (connect[i].ConnectElementWidth != connect[i + 1].ConnectElementWidth || connect[i].ConnectElementDepth != connect[i + 1].ConnectElementDepth || connect[i].RoofInstallation != connect[i + 1].RoofInstallation)))
+                    (connect[i].ConnectElementWidth != connect[i + 1].ConnectElementWidth || connect[i].ConnectElementDepth != connect[i + 1].ConnectElementDepth || connect[i].Electricity != connect[i + 1].Electricity || connect[i].RoofInstallation != connect[i + 1].RoofInstallation)))
                 {
                     mRow++;
                     mCol = 1;
