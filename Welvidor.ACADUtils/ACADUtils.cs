@@ -242,13 +242,13 @@ namespace Welvidor.ACADUtils
 		public static Vector3D TransformByUCS( Vector3D vector )
 		{
 			// Change the Vector to ACAD format
-			Vector3d basePoint2 = dotNetVectorToAcadVector( vector );
+			Vector3d acadVector = dotNetVectorToAcadVector( vector );
 
 			// Then apply the transformation to it
-			basePoint2 = basePoint2.TransformBy( Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem );
+			acadVector = acadVector.TransformBy( Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem );
 
 			// Finally return it to the .NET Vector
-			vector = AcadVectorToDotNetVector( basePoint2 );
+			vector = AcadVectorToDotNetVector( acadVector );
 			return vector;
 		}
 

@@ -361,7 +361,7 @@ namespace Welvidor.ACADUtils
         /// Saving the file does not happen with MagiCAD application save, but you may experience problems if multiple processes
         /// would access the productlib database files.
         /// </summary>
-        public void DisablePagiCADProjectFileAccessChecks()
+        public void DisableMagiCADProjectFileAccessChecks()
         {
             // Writes the flag attribute with value 0 on the drawing itself, selected by an empty
             // handle.

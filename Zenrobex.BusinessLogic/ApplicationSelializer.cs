@@ -46,24 +46,24 @@ namespace Zenrobex.BusinessLogic
             // The type name is taken between the first prefix and the first closing marker; if
             // either is missing, Substring throws.
             string TypeString = TypeLine.Substring(fromIndex, toIndex - fromIndex);
-            string tString = TypeLine.Substring(toIndex + object_type_after.Length);
+            string jsonString = TypeLine.Substring(toIndex + object_type_after.Length);
             // CornerInElement and CornerOutElement both deserialize to CornerElement; the two are
             // told apart only by the data inside the JSON. Any unlisted type throws.
             if (TypeString == ProductTypes.CornerInElement.ToString())
             {
-                return JSonSerializer.Deserialize<CornerElement>(tString);
+                return JSonSerializer.Deserialize<CornerElement>(jsonString);
             }
             else if (TypeString == ProductTypes.CornerOutElement.ToString())
             {
-                return JSonSerializer.Deserialize<CornerElement>(tString);
+                return JSonSerializer.Deserialize<CornerElement>(jsonString);
             }
             else if (TypeString == ProductTypes.HorizontalElement.ToString())
             {
-                return JSonSerializer.Deserialize<HorizontalElement>(tString);
+                return JSonSerializer.Deserialize<HorizontalElement>(jsonString);
             }
             else if (TypeString == ProductTypes.VerticalElement.ToString())
             {
-                return JSonSerializer.Deserialize<VerticalElement>(tString);
+                return JSonSerializer.Deserialize<VerticalElement>(jsonString);
             }
             throw new Exception("Cannot deserialize object " + TypeString);
         }

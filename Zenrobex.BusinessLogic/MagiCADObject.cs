@@ -113,12 +113,12 @@ namespace Zenrobex.BusinessLogic
 
         public void CreateObject()
         {
-            MagiComUtils acad = MagiComUtils.GetMagiComUtilsInstance();
+            MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
             // The handle returned here is the key for every later call; the geometry, part
             // attribute and XData are all attached to it.
-            mACADHandle = acad.CreateCustomObject(mSystemID, mPosition, mDirection, mNormal, "Zenrobex element", mUserCode, "0");
-            acad.SetGeometryForCustomObject(mACADHandle, mQModelFileName, mQModelParams);
-            acad.SetPartAttribute<Int32>(mACADHandle, "/part/behavior/list/append", 199012);
+            mACADHandle = magiCADUtils.CreateCustomObject(mSystemID, mPosition, mDirection, mNormal, "Zenrobex element", mUserCode, "0");
+            magiCADUtils.SetGeometryForCustomObject(mACADHandle, mQModelFileName, mQModelParams);
+            magiCADUtils.SetPartAttribute<Int32>(mACADHandle, "/part/behavior/list/append", 199012);
             //insert XData
             XDataUtils.SetXData(mACADHandle, "Zenrobex", "data", mXData);
         }

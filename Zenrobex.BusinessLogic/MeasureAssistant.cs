@@ -12,9 +12,9 @@ namespace Zenrobex.BusinessLogic
         /// Rounds up to the next multiple of 10. For example, 1234 becomes 1240 and 1240 stays
         /// 1240.
         /// </summary>
-        public static Double RoundDimensionToNextCm(Double dim_m)
+        public static Double RoundDimensionToNextCm(Double dimension)
         {
-            return Math.Ceiling(dim_m / 10) * 10;
+            return Math.Ceiling(dimension / 10) * 10;
         }       
 
         /// <summary>
@@ -71,10 +71,10 @@ namespace Zenrobex.BusinessLogic
             double planeNormalCurrentPos = Vector3D.DotProduct(vec3, normal);
 
             // Computes the square root of this Vector3D's squared length.
-            double angle = Math.Sqrt(Vector3D.DotProduct(normal, normal));
+            double normalLength = Math.Sqrt(Vector3D.DotProduct(normal, normal));
 
             // This is the result.
-            double distance = planeNormalCurrentPos / angle;
+            double distance = planeNormalCurrentPos / normalLength;
             // Example: for the points (0,0,0), (1,0,0) and (0,1,0), the normal is (0,0,1), so a
             // point at z = 5 gives 5 and one at z = -5 gives -5.
             return distance;

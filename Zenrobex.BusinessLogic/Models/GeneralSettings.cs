@@ -289,7 +289,7 @@ namespace Zenrobex.BusinessLogic.Models
 				try
 				{
 					// Failures of this call are ignored, so the check that follows still runs.
-					magiCADUtils.DisablePagiCADProjectFileAccessChecks();
+					magiCADUtils.DisableMagiCADProjectFileAccessChecks();
 				}
 				catch (Exception)
 				{
@@ -321,7 +321,7 @@ namespace Zenrobex.BusinessLogic.Models
 			MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
 			try
 			{
-				magiCADUtils.DisablePagiCADProjectFileAccessChecks();
+				magiCADUtils.DisableMagiCADProjectFileAccessChecks();
 			}
 			catch (Exception)
 			{

@@ -103,10 +103,10 @@ namespace Zenrobex.BusinessLogic.Models
         {
             
             GeneralSettings.GetInstance().ValidateMagiCADSettings();
-            MagiComUtils gcUtils = MagiComUtils.GetMagiComUtilsInstance();
+            MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
 
             // All parts are offset by the floor's Z in world coordinates.
-            Point3D insertionPoint = gcUtils.GetPartAttribute<Point3D>(string.Empty, "/dwg/floor/position/wcs"); //Get from floor
+            Point3D insertionPoint = magiCADUtils.GetPartAttribute<Point3D>(string.Empty, "/dwg/floor/position/wcs"); //Get from floor
             string jiggledComponent = string.Empty;
             string ElementComponent = string.Empty;
             AcadHandlesList handlesList = new AcadHandlesList();
@@ -195,11 +195,11 @@ namespace Zenrobex.BusinessLogic.Models
             // with it.
             if (handlesList.Count > 0)
             {
-                gcUtils.SetPackageList(ElementComponent, handlesList);
+                magiCADUtils.SetPackageList(ElementComponent, handlesList);
 
                 //Set package behaviour
-                gcUtils.SetPartAttribute<string>(ElementComponent, "/Part/Package/Behaviour/MOVE", "All");
-                gcUtils.SetPartAttribute<string>(ElementComponent, "/Part/Package/Behaviour/BOM", "All");
+                magiCADUtils.SetPartAttribute<string>(ElementComponent, "/Part/Package/Behaviour/MOVE", "All");
+                magiCADUtils.SetPartAttribute<string>(ElementComponent, "/Part/Package/Behaviour/BOM", "All");
             }
 
             // The owner is added after the package is set, so it is not in its own member list but
@@ -207,14 +207,14 @@ namespace Zenrobex.BusinessLogic.Models
             handlesList.Add(ElementComponent);
 
             // Jiggle the elments
-            Point3D positionElement = gcUtils.GetPartAttribute<Point3D>(jiggledComponent, "/part/position/wcs");
+            Point3D positionElement = magiCADUtils.GetPartAttribute<Point3D>(jiggledComponent, "/part/position/wcs");
             JigglerUtils.JigglingResult result = JigglerUtils.Jigg(handlesList, positionElement);
 
             // A cancelled or failed placement removes every part created here, so no partial stack
             // is left in the drawing.
             if (result != JigglerUtils.JigglingResult.JIGGLING_RESULT_SUCCESS)
             {
-                gcUtils.ErasePart(handlesList);
+                magiCADUtils.ErasePart(handlesList);
                 return false;
             }
 
@@ -225,14 +225,14 @@ namespace Zenrobex.BusinessLogic.Models
         {
             
             GeneralSettings.GetInstance().ValidateMagiCADSettings();
-            MagiComUtils gcUtils = MagiComUtils.GetMagiComUtilsInstance();
+            MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
 
             XDataUtils.SetXData(mACADHandle, "Zenrobex", "data",
                                                 ApplicationSelializer.Serialize<VerticalElement>(this));
 
             // Regenerates the parameters for whichever kind of part this instance was created as,
             // using the length and floor flag stored when it was serialized.
-            gcUtils.SetPartAttribute<string>(mACADHandle, "/Part/Geometry/Source[0]/QModel/Params", mIsConnectElement ? GenerateQModelParamsConnectElement() :
+            magiCADUtils.SetPartAttribute<string>(mACADHandle, "/Part/Geometry/Source[0]/QModel/Params", mIsConnectElement ? GenerateQModelParamsConnectElement() :
                                                                                             GenerateQModelParams(mLength, mIsOnFloor));
         }
         #endregion
