@@ -26,7 +26,7 @@ namespace Zenrobex.BusinessLogic
         {
             SelectObjectsRetVal objSelectRetVal = SelectObjectsRetVal.OK;
             List<ZenrobexElement> retList = new List<ZenrobexElement>();
-            AcadHandlesList handles = ACADUtils.SelectObjects("Zenrobex Elements " + prompt, ref objSelectRetVal, bSingleOnly);
+            AcadHandlesList handles = ACADUtils.SelectObjects(AppConstants.ApplicationName + " " + prompt, ref objSelectRetVal, bSingleOnly);
             // Assumes SelectorRetVal and SelectObjectsRetVal have matching numeric values; the
             // cast copies the value and does not convert by name.
             retVal = (SelectorRetVal)objSelectRetVal;

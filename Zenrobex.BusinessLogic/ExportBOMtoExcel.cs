@@ -236,7 +236,7 @@ namespace Zenrobex.BusinessLogic
             // Each corner loses 612.5 per leg and each connect element loses 1225. Example: one
             // corner of length 1000 and one connect of length 2000 give 2000 + 2000 - 1225 - 1225
             // = 1550. The result can be negative.
-            totalLength -= cornerCnt * 2 * 612.5 + vertCnt * 1225;
+            totalLength -= cornerCnt * 2 * AppConstants.CornerElementLength + vertCnt * AppConstants.ConnectElementLength;
             return totalLength;
         }
 
@@ -313,7 +313,7 @@ namespace Zenrobex.BusinessLogic
                     // there.
                     mCol++;
                     //Model changed so full element length is always 2450
-                    GetRange(mRow, mCol++).Value2 = ((int)Math.Ceiling((double)totalLength / 2450)).ToString() + "*";
+                    GetRange(mRow, mCol++).Value2 = ((int)Math.Ceiling(totalLength / AppConstants.MaxElementLength)).ToString() + "*";
                     GetRange(mRow, mCol++).Value2 = totalLength.ToString();
 
                     ExportElectricity(horizontals[i]);
@@ -397,7 +397,7 @@ namespace Zenrobex.BusinessLogic
                     GetRange(mRow, mCol++).Value2 = String.Format("Vertical ({0}x{1})", verticals[i].Depth, verticals[i].Width);
                     mCol++;
                     //Model changed so full element length is always 2450
-                    GetRange(mRow, mCol++).Value2 = ((int)Math.Ceiling((double)totalLength / 2450)).ToString() + "*";
+                    GetRange(mRow, mCol++).Value2 = ((int)Math.Ceiling(totalLength / AppConstants.MaxElementLength)).ToString() + "*";
                     GetRange(mRow, mCol++).Value2 = totalLength.ToString();
 
                     ExportElectricity(verticals[i]);
@@ -445,9 +445,9 @@ namespace Zenrobex.BusinessLogic
                     GetRange(mRow, mCol++).Value2 = String.Format("Connect ({0}x{1})", connect[i].ConnectElementDepth, connect[i].ConnectElementWidth);
                     // Connect elements have a fixed length of 1225, so the total is count × 1225.
                     // For example, 3 elements give 3675.
-                    GetRange(mRow, mCol++).Value2 = 1225.ToString();
+                    GetRange(mRow, mCol++).Value2 = AppConstants.ConnectElementLength.ToString();
                     GetRange(mRow, mCol++).Value2 = conElemCnt.ToString();
-                    GetRange(mRow, mCol++).Value2 = ((int)(1225d * conElemCnt)).ToString();
+                    GetRange(mRow, mCol++).Value2 = ((int)(AppConstants.ConnectElementLength * conElemCnt)).ToString();
                     ExportElectricity(connect[i]);
                     mCol++;
                     // Two columns are skipped so that the count lines up with the realElementsCnt
@@ -484,11 +484,11 @@ namespace Zenrobex.BusinessLogic
                     mRow++;
                     mCol = 1;
                     GetRange(mRow, mCol++).Value2 = String.Format("Corner-{0} ({1}x{2})", IsCornerIn ? "in" : "out", corners[i].Depth, corners[i].Width);
-                    // Corners use the same fixed 1225 length as connect elements; this is the same
-                    // value that CalculateHorizontalLengthsOfCornerAndConnect subtracts per leg.
-                    GetRange(mRow, mCol++).Value2 = 1225.ToString();
+                    // Corners use the same fixed 1225 length as connect elements, CornerElementLength
+                    // on each leg; CalculateHorizontalLengthsOfCornerAndConnect subtracts it per corner.
+                    GetRange(mRow, mCol++).Value2 = (2 * AppConstants.CornerElementLength).ToString();
                     GetRange(mRow, mCol++).Value2 = cornerElemCnt.ToString();
-                    GetRange(mRow, mCol++).Value2 = ((int)(1225d * cornerElemCnt)).ToString();
+                    GetRange(mRow, mCol++).Value2 = ((int)(2 * AppConstants.CornerElementLength * cornerElemCnt)).ToString();
                     ExportElectricity(corners[i]);
                     mCol++;
                     mCol++;

@@ -116,11 +116,11 @@ namespace Zenrobex.BusinessLogic
             MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
             // The handle returned here is the key for every later call; the geometry, part
             // attribute and XData are all attached to it.
-            mACADHandle = magiCADUtils.CreateCustomObject(mSystemID, mPosition, mDirection, mNormal, "Zenrobex element", mUserCode, "0");
+            mACADHandle = magiCADUtils.CreateCustomObject(mSystemID, mPosition, mDirection, mNormal, AppConstants.MagiCAD_CustomPartType, mUserCode, AppConstants.AutoCAD_DefaultLayer);
             magiCADUtils.SetGeometryForCustomObject(mACADHandle, mQModelFileName, mQModelParams);
             magiCADUtils.SetPartAttribute<Int32>(mACADHandle, "/part/behavior/list/append", 199012);
             //insert XData
-            XDataUtils.SetXData(mACADHandle, "Zenrobex", "data", mXData);
+            XDataUtils.SetXData(mACADHandle, AppConstants.XDataApplicationName, AppConstants.XDataVariableName, mXData);
         }
         #endregion Public methods
     }

@@ -15,7 +15,7 @@ namespace Zenrobex.BusinessLogic.Models
     /// </summary>
     public CornerElement(bool IsCornerIn) : base(IsCornerIn == true ? ProductTypes.CornerInElement : ProductTypes.CornerOutElement)
     {
-      mLength = (mDepth + 50);
+      mLength = (mDepth + AppConstants.CornerElementAdditionalLength);
     }
 
     private String GenerateQModelParams()
@@ -37,7 +37,7 @@ namespace Zenrobex.BusinessLogic.Models
       set
       {
         mDepth = value;
-        mLength = (mDepth + 50);
+        mLength = (mDepth + AppConstants.CornerElementAdditionalLength);
       }
     }
 
@@ -93,7 +93,7 @@ namespace Zenrobex.BusinessLogic.Models
       GeneralSettings.GetInstance().ValidateMagiCADSettings();
       MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
       // Update XData
-      XDataUtils.SetXData(mACADHandle, "Zenrobex", "data", ApplicationSelializer.Serialize(this));
+      XDataUtils.SetXData(mACADHandle, AppConstants.XDataApplicationName, AppConstants.XDataVariableName, ApplicationSelializer.Serialize(this));
       // Update QModel parameters, that will also update geometry
       magiCADUtils.SetPartAttribute(this.mACADHandle, "/Part/Geometry/Source[0]/QModel/Params", GenerateQModelParams());
     }

@@ -112,7 +112,7 @@ namespace Zenrobex.BusinessLogic.Models
 
                 // The run is cut into standard pieces of 2450. Floor counts only the full pieces;
                 // the remainder is handled below.
-                int numOfElements= (int)Math.Floor(length / 2450.0);
+                int numOfElements= (int)Math.Floor(length / AppConstants.MaxElementLength);
                 int elementTypePar = 0;
                 double lastElementPar = 0;
                 if (numOfElements == 0)
@@ -123,12 +123,12 @@ namespace Zenrobex.BusinessLogic.Models
                 }
                 // A remainder exists only when the length is strictly greater than the full
                 // pieces. An exact multiple such as 4900 stays at two pieces of 2450.
-                if (length > numOfElements * 2450.0)
+                if (length > numOfElements * AppConstants.MaxElementLength)
                 {
                     // The remainder is always above 0 here and below 2450, except when
                     // numOfElements was raised from 0 to 1. That case cannot reach this line,
                     // because such a length is not greater than 2450.
-                    lastElementPar = length - 2450.0 * numOfElements;
+                    lastElementPar = length - AppConstants.MaxElementLength * numOfElements;
 
                     // A remainder over 1200 is split into two halves placed at both ends. For
                     // example, 6500 gives 2 full pieces with 1600 left, so 4 pieces: 800, 2450,
@@ -166,7 +166,7 @@ namespace Zenrobex.BusinessLogic.Models
                         }
                         else
                         {
-                            elementsLengths[i] = 2450.0;//Else, element's length will be full length
+                            elementsLengths[i] = AppConstants.MaxElementLength;//Else, element's length will be full length
                         }
                     }
                 }
@@ -180,7 +180,7 @@ namespace Zenrobex.BusinessLogic.Models
                 {
                     for (int i = 0; i < numOfElements; i++)
                     {
-                        elementsLengths[i] = 2450.0;
+                        elementsLengths[i] = AppConstants.MaxElementLength;
                     }
                 }
 
@@ -273,7 +273,7 @@ namespace Zenrobex.BusinessLogic.Models
             {
                 IList<string> list = partList.GetHandlesList();
                 string handle = list[0];
-                string xdataString = XDataUtils.GetXData(handle, "Zenrobex", "data");
+                string xdataString = XDataUtils.GetXData(handle, AppConstants.XDataApplicationName, AppConstants.XDataVariableName);
                 if (xdataString.Length > 0)
                 {
                     ZenrobexElement tempElement = ApplicationSelializer.DeSerialize(xdataString);
@@ -1008,7 +1008,7 @@ namespace Zenrobex.BusinessLogic.Models
 
             // Element is drawn but its height/depth/length has been changed. It needs to be changed
             // in drawing and in ACAD object's xdata.
-            XDataUtils.SetXData(this.mACADHandle, "Zenrobex", "data",
+            XDataUtils.SetXData(this.mACADHandle, AppConstants.XDataApplicationName, AppConstants.XDataVariableName,
                 ApplicationSelializer.Serialize(this));
 
 

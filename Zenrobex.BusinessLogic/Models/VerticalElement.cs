@@ -66,7 +66,7 @@ namespace Zenrobex.BusinessLogic.Models
         /// Forty longer than the vertical element's width, the same value CreateElement uses as the
         /// connection piece's length.
         /// </summary>
-        public double ConnectElementLength { get { return mWidth + 40; } }
+        public double ConnectElementLength { get { return mWidth + AppConstants.ConnectElementAdditionalLength; } }
         public bool IsOnFloor { get { return mIsOnFloor; } set { mIsOnFloor = value; } }
         public bool ElectricDevice { get { return mElectricDevice; } set { mElectricDevice = value; } }
         #endregion
@@ -92,7 +92,7 @@ namespace Zenrobex.BusinessLogic.Models
             StringBuilder builder = new StringBuilder();
             // The connection piece also carries the vertical element's size as HH and HW. L is
             // written without an int cast.
-            builder.AppendFormat("W={0};H={1};L={2};HH={3};HW={4};;A={5};", (int)mConnectElementWidth, (int)mConnectElementDepth, mWidth + 40, (int)mDepth, (int)mWidth, ELEMENT_DIAGONAL_SIZE);
+            builder.AppendFormat("W={0};H={1};L={2};HH={3};HW={4};;A={5};", (int)mConnectElementWidth, (int)mConnectElementDepth, mWidth + AppConstants.ConnectElementAdditionalLength, (int)mDepth, (int)mWidth, ELEMENT_DIAGONAL_SIZE);
 
             return builder.ToString();
         }
@@ -120,7 +120,7 @@ namespace Zenrobex.BusinessLogic.Models
             {
                 // Fields are set before serializing, because the serialized copy of this object is
                 // stored with each created part.
-                mLength = mWidth + 40;
+                mLength = mWidth + AppConstants.ConnectElementAdditionalLength;
                 mIsConnectElement = true;
                 mIsOnFloor = false;
                 magiCADObject = new MagiCADObject(GeneralSettings.GetInstance().SystemID,
@@ -151,7 +151,7 @@ namespace Zenrobex.BusinessLogic.Models
             // so each segment is placed at its top end.
             while (height > 0)
             {
-                double length = height > 2450.0 ? 2450.0 : height;
+                double length = height > AppConstants.MaxElementLength ? AppConstants.MaxElementLength : height;
                 height -= length;
                 mLength = length;
                 mIsConnectElement = false;
@@ -227,7 +227,7 @@ namespace Zenrobex.BusinessLogic.Models
             GeneralSettings.GetInstance().ValidateMagiCADSettings();
             MagiComUtils magiCADUtils = MagiComUtils.GetMagiComUtilsInstance();
 
-            XDataUtils.SetXData(mACADHandle, "Zenrobex", "data",
+            XDataUtils.SetXData(mACADHandle, AppConstants.XDataApplicationName, AppConstants.XDataVariableName,
                                                 ApplicationSelializer.Serialize<VerticalElement>(this));
 
             // Regenerates the parameters for whichever kind of part this instance was created as,
