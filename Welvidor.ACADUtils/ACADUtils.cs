@@ -144,14 +144,12 @@ namespace Welvidor.ACADUtils
 						case Autodesk.AutoCAD.EditorInput.PromptStatus.Keyword:
 						case Autodesk.AutoCAD.EditorInput.PromptStatus.OK:
 							//In this case you can inspect the final point.
-							bool bOrthogonal = false;
-
 							// Take the picked point
 							Point3d ptTemp = mTrackedPoint.TransformBy( Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem.Inverse() );
 							ptTemp = new Point3d( ptTemp.X, ptTemp.Y, 0 );
 
 							// Get orthogonal mode
-							bOrthogonal = IsOrthModeOn();
+							bool bOrthogonal = IsOrthModeOn();
 
 							// Change the vector
 							Vector3D measuredVector = new Vector3D( ptTemp.X - ptPrev.X, ptTemp.Y - ptPrev.Y, ptTemp.Z - ptPrev.Z );
@@ -513,11 +511,8 @@ namespace Welvidor.ACADUtils
 			Document doc = Application.DocumentManager.MdiActiveDocument;
 			Editor ed = doc.Editor;
 
-			result = new Point3d();
-
 			// We'll use a Matrix taking the coordinate system into consideration
 			Matrix3d matTransform;
-			matTransform = new Matrix3d();
 
 			// Source coordinate system always from UCS
 			Matrix3d matUcs = ed.CurrentUserCoordinateSystem;
@@ -545,11 +540,8 @@ namespace Welvidor.ACADUtils
 			Document doc = Application.DocumentManager.MdiActiveDocument;
 			Editor ed = doc.Editor;
 
-			result = new Vector3d();
-
 			// We'll use a Matrix taking the coordinate system into consideration
 			Matrix3d matTransform;
-			matTransform = new Matrix3d();
 
 			// Source coordinate system always from UCS
 			Matrix3d matUcs = ed.CurrentUserCoordinateSystem;

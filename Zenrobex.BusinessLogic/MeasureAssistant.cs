@@ -30,8 +30,7 @@ namespace Zenrobex.BusinessLogic
 
         public static Double MeasureDepth()
         {
-            Double depth = 0;
-            depth = Welvidor.ACADUtils.ACADUtils.GetDistance("Measure depth - Specify start point:");
+            Double depth = Welvidor.ACADUtils.ACADUtils.GetDistance("Measure depth - Specify start point:");
             depth = RoundDimensionToNextCm(depth);
             return depth;
         }

@@ -13,7 +13,7 @@ namespace Zenrobex.BusinessLogic.Models
     /// <summary>
     /// Length is tied to depth: with the default depth 210 it starts at 260.
     /// </summary>
-    public CornerElement(bool IsCornerIn) : base(IsCornerIn == true ? ProductTypes.CornerInElement : ProductTypes.CornerOutElement)
+    public CornerElement(bool IsCornerIn) : base(IsCornerIn ? ProductTypes.CornerInElement : ProductTypes.CornerOutElement)
     {
       mLength = (mDepth + AppConstants.CornerElementAdditionalLength);
     }

@@ -32,7 +32,7 @@ namespace Zenrobex.BusinessLogic.Models
 		/// Not a DataMember: room height is read from the drawing each time project settings are
 		/// refreshed, never from the file.
 		/// </summary>
-		double mRoomHeight { get; set; }
+		double mRoomHeight;
 
 		[DataMember]
 		bool mElectricity;

@@ -224,7 +224,7 @@ namespace Zenrobex.BusinessLogic.Models
                     
                     // The next piece starts where this one ends. This relies on dir being a unit
                     // vector, so moving by e*dir advances exactly e.
-                    currentPos = ACADUtils.MovePointByVector(currentPos, (double)e * dir);
+                    currentPos = ACADUtils.MovePointByVector(currentPos, e * dir);
 
                 }
 
